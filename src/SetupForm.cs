@@ -509,9 +509,12 @@ namespace CineMateSetup
                 UpdateProgress(100, "✅ CineMate instalado com sucesso!");
 
                 // The finished state is applied on the UI thread, after the queued 100% update.
+                // The box is given the folder actually used, so "Abrir CineMate" finds the exe
+                // there even when an emptied box fell back to the default.
                 BeginInvoke(new Action(() =>
                 {
                     isFinished = true;
+                    pathTxt.Text = targetDir;
                     installBtn.Text = "🍿 Abrir CineMate";
                     installBtn.Enabled = true;
                     cancelBtn.Text = "Fechar";
