@@ -64,10 +64,9 @@ namespace CineMateSetup.Tests
         }
 
         /// <summary>
-        /// Sets the box and the four options, clicks Instalar and waits for the finished state or
-        /// the closed form.
+        /// Opens the form with the box and the four options set.
         /// </summary>
-        private static SetupForm Install(string dest, bool shortcuts = false, bool protocol = false, bool launch = false)
+        private static SetupForm Prepare(string dest, bool shortcuts = false, bool protocol = false, bool launch = false)
         {
             SetupForm form = Open();
             Get<TextBox>(form, "pathTxt").Text = dest;
@@ -75,6 +74,15 @@ namespace CineMateSetup.Tests
             Get<ModernCheckBox>(form, "startMenuShortcutChk").Checked = shortcuts;
             Get<ModernCheckBox>(form, "protocolChk").Checked = protocol;
             Get<ModernCheckBox>(form, "launchNowChk").Checked = launch;
+            return form;
+        }
+
+        /// <summary>
+        /// Clicks Instalar on a prepared form and waits for the finished state or the closed form.
+        /// </summary>
+        private static SetupForm Install(string dest, bool shortcuts = false, bool protocol = false, bool launch = false)
+        {
+            SetupForm form = Prepare(dest, shortcuts, protocol, launch);
             Get<ModernButton>(form, "installBtn").PerformClick();
             Pump(() => form.IsDisposed || Get<bool>(form, "isFinished"));
             return form;
@@ -177,11 +185,7 @@ namespace CineMateSetup.Tests
             File.WriteAllText(nested, "nested");
             try
             {
-                SetupForm form = Open();
-                Get<TextBox>(form, "pathTxt").Text = "  ";
-                Get<ModernCheckBox>(form, "desktopShortcutChk").Checked = false;
-                Get<ModernCheckBox>(form, "startMenuShortcutChk").Checked = false;
-                Get<ModernCheckBox>(form, "launchNowChk").Checked = false;
+                SetupForm form = Prepare("  ", protocol: true);
                 ModernButton installBtn = Get<ModernButton>(form, "installBtn");
                 ModernButton cancelBtn = Get<ModernButton>(form, "cancelBtn");
                 installBtn.PerformClick();
@@ -303,7 +307,7 @@ namespace CineMateSetup.Tests
             File.WriteAllText(blocked, "not a folder");
             string caption = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            SetupForm form = Open();
+            SetupForm form = Prepare(blocked);
             timer.Tick += (s, e) =>
             {
                 Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
@@ -315,7 +319,6 @@ namespace CineMateSetup.Tests
                 }
             };
             timer.Start();
-            Get<TextBox>(form, "pathTxt").Text = blocked;
             ModernButton installBtn = Get<ModernButton>(form, "installBtn");
             installBtn.PerformClick();
             Pump(() => installBtn.Enabled);
