@@ -127,7 +127,7 @@ namespace CineMateSetup
             closeBtn.Cursor = Cursors.Hand;
             closeBtn.MouseEnter += (s, e) => { closeBtn.BackColor = UITheme.AccentRed; closeBtn.ForeColor = Color.White; };
             closeBtn.MouseLeave += (s, e) => { closeBtn.BackColor = Color.Transparent; closeBtn.ForeColor = UITheme.TextMuted; };
-            closeBtn.Click += (s, e) => Close();
+            closeBtn.Click += (s, e) => { if (cancelBtn.Enabled) Close(); };
             titleBar.Controls.Add(closeBtn);
 
             Button minBtn = new Button();
@@ -348,7 +348,7 @@ namespace CineMateSetup
             }
 
             // Both buttons and the path box are locked so the install cannot be started twice or
-            // the form closed while it runs.
+            // the form closed while it runs. The title-bar close button follows Cancelar.
             installBtn.Enabled = false;
             cancelBtn.Enabled = false;
             pathTxt.Enabled = false;
@@ -417,8 +417,10 @@ namespace CineMateSetup
             // shortcut uses the exe's own icon.
             string vbsCode = "Set oWS = WScript.CreateObject(\"WScript.Shell\")\r\nSet oLink = oWS.CreateShortcut(\"" + shortcutPath + "\")\r\noLink.TargetPath = \"" + targetExe + "\"\r\noLink.WorkingDirectory = \"" + workDir + "\"\r\n" + (File.Exists(iconPath) ? "oLink.IconLocation = \"" + iconPath + ",0\"\r\n" : "") + "oLink.Description = \"CineMate Desktop\"\r\noLink.Save\r\n";
             File.WriteAllText(tempVbs, vbsCode);
-            Process vbsProc = Process.Start("wscript.exe", "\"" + tempVbs + "\"");
-            vbsProc.WaitForExit();
+            using (Process vbsProc = Process.Start("wscript.exe", "\"" + tempVbs + "\""))
+            {
+                vbsProc.WaitForExit();
+            }
             // A failed delete of the temp script is ignored. Leftover files do not stop the
             // install.
             try { File.Delete(tempVbs); } catch { }
@@ -432,7 +434,8 @@ namespace CineMateSetup
                 Thread.Sleep(200);
 
                 string exeDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                string targetDir = pathTxt.Text.Trim();
+                // The box is read on the UI thread, which owns it.
+                string targetDir = (string)Invoke(new Func<string>(() => pathTxt.Text.Trim()));
                 // An emptied path box falls back to the same per-user default the form starts
                 // with.
                 if (string.IsNullOrEmpty(targetDir))
@@ -536,14 +539,15 @@ namespace CineMateSetup
             }
             catch (Exception ex)
             {
-                // Failures are reported on the UI thread, and the buttons are re-enabled so the
-                // install can be retried.
+                // Failures are reported on the UI thread, and the buttons and the path box are
+                // re-enabled so the install can be retried, into another folder if need be.
                 BeginInvoke(new Action(() =>
                 {
                     UpdateProgress(0, "Erro na instalação.");
                     MessageBox.Show("Ocorreu um erro durante a instalação: " + ex.Message, "Erro CineMate", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     installBtn.Enabled = true;
                     cancelBtn.Enabled = true;
+                    pathTxt.Enabled = true;
                 }));
             }
         }
